@@ -58,8 +58,8 @@ namespace PRIRORA.SystemStartSequencerService {
 
     [DataContract]
     public class DetailedProgressEventArgs : EventArgs {
-        public DetailedProgressEventArgs(Dictionary<string, Progress> progesses) {
-            Progresses = progesses;
+        public DetailedProgressEventArgs(Dictionary<string, Progress> progresses) {
+            Progresses = progresses;
         }
 
         [DataMember]
